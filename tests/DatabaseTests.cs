@@ -48,5 +48,17 @@ namespace RoboSearchY.Tests
             Assert.Contains("キーワード個数", columns);
             Assert.Equal("旧データ", db.ExecuteDataTable("select 商品名 from s_result", null).Rows[0]["商品名"]);
         }
+
+        [Fact]
+        public void FailingStatementsReturnMinusOneOrNullAndCommitNothing()
+        {
+            UiScript.FreshDatabase();
+            new C_dbcheck();
+            SQLiteDBCommon db = new SQLiteDBCommon();
+
+            Assert.Equal(-1, db.ExecuteNonQuery("insert into s_time values('2026-01-01 00:00:00', 'a', 'b'); insert into no_such_table values(1)", null));
+            Assert.Equal(0, db.ExecuteDataTable("select * from s_time", null).Rows.Count);
+            Assert.Null(db.ExecuteReader("select * from no_such_table", null));
+        }
     }
 }
