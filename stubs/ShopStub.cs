@@ -88,7 +88,9 @@ namespace RoboSearchY.Stubs
 
                 string status = "200 OK", location = null, type = "text/html; charset=UTF-8";
                 byte[] body;
+                // A listing's link (/click?id=) or a product page (/<store>/<code>.html) names a product.
                 Match item = Regex.Match(url.AbsolutePath, "^/([^/]+)/([^/]+)\\.html$");
+                string[] product = Find(url.AbsolutePath == "/click" ? Query(url, "id") : item.Groups[2].Value);
                 if (url.AbsolutePath == LicenseServer.AbsolutePath)
                 {
                     body = Encoding.ASCII.GetBytes("NG");
@@ -98,16 +100,15 @@ namespace RoboSearchY.Stubs
                 {
                     body = Encoding.UTF8.GetBytes(SearchPage(Query(url, "p"), Query(url, "cid"), Query(url, "n")));
                 }
-                else if (url.AbsolutePath == "/click" && Find(Query(url, "id")) != null)
+                else if (url.AbsolutePath == "/click" && product != null)
                 {
-                    string[] p = Find(Query(url, "id"));
                     status = "302 Found";
-                    location = StoreHost + p[1] + "/" + p[0] + ".html";
+                    location = StoreHost + product[1] + "/" + product[0] + ".html";
                     body = new byte[0];
                 }
-                else if (item.Success && Find(item.Groups[2].Value) != null && Find(item.Groups[2].Value)[1] == item.Groups[1].Value)
+                else if (item.Success && product != null && product[1] == item.Groups[1].Value)
                 {
-                    body = Encoding.GetEncoding("euc-jp").GetBytes(ItemPage(Find(item.Groups[2].Value)));
+                    body = Encoding.GetEncoding("euc-jp").GetBytes(ItemPage(product));
                     type = "text/html; charset=EUC-JP";
                 }
                 else

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
+using System.Data.SQLite;
 using System.Linq;
 using System.Net;
 using System.Reflection;
@@ -19,6 +21,13 @@ namespace RoboSearchY.Tests
             UiScript.Get<TextBox>(search, "KeywordTextBox").Text = keyword;
             UiScript.Get<ComboBox>(search, "CmbCategory").SelectedIndex = category;
             return UiScript.Click("F_search", "btnSearch");
+        }
+
+        // The s_result rows of one search, by rank.
+        static DataRow[] Rows(SQLiteDBCommon db, object date)
+        {
+            List<SQLiteParameter> paramlist = new List<SQLiteParameter> { new SQLiteParameter("@日付", date) };
+            return db.ExecuteDataTable("select * from s_result where 日付 = @日付 order by 順位", paramlist).Rows.Cast<DataRow>().ToArray();
         }
 
         [Fact]
@@ -64,7 +73,7 @@ namespace RoboSearchY.Tests
             Assert.Equal(2, searches.Length);
             Assert.All(searches, s => Assert.Equal("マグ", s["キーワード"]));
 
-            DataRow[] all = db.ExecuteDataTable("select * from s_result where 日付 = '" + searches[0]["日付"] + "' order by 順位", null).Rows.Cast<DataRow>().ToArray();
+            DataRow[] all = Rows(db, searches[0]["日付"]);
             // k003 is marked itemMatch and left out; the ranks close up.
             Assert.Equal(new[] { "北欧 マグカップ 350ml 食洗機対応", "ステンレス 保温マグ 蓋付き", "本マグロ 中トロ 柵 500g 冷凍", "マグネット式 USBケーブル 1m" }, all.Select(r => r["商品名"]).ToArray());
             Assert.Equal(new object[] { 1L, 2L, 3L, 4L }, all.Select(r => r["順位"]).ToArray());
@@ -84,7 +93,7 @@ namespace RoboSearchY.Tests
             DataRow tuna = all[2];
             Assert.Equal(new object[] { 0L, 0.0, DBNull.Value, "○", DBNull.Value }, new[] { "レビュー数", "レビュー平均", "あすつく", "送料", "ポイント" }.Select(c => tuna[c]).ToArray());
 
-            DataRow[] kitchen = db.ExecuteDataTable("select * from s_result where 日付 = '" + searches[1]["日付"] + "' order by 順位", null).Rows.Cast<DataRow>().ToArray();
+            DataRow[] kitchen = Rows(db, searches[1]["日付"]);
             Assert.Equal(new[] { "北欧 マグカップ 350ml 食洗機対応", "ステンレス 保温マグ 蓋付き" }, kitchen.Select(r => r["商品名"]).ToArray());
             Assert.Equal("http://store.shopping.yahoo.co.jp/zakka-hana/k002.html", kitchen[1]["URL"]);
         }
