@@ -103,7 +103,7 @@ namespace RoboSearchY.Stubs
                 else if (url.AbsolutePath == "/click" && product != null)
                 {
                     status = "302 Found";
-                    location = StoreHost + product[1] + "/" + product[0] + ".html";
+                    location = ItemUrl(product);
                     body = new byte[0];
                 }
                 else if (item.Success && product != null && product[1] == item.Groups[1].Value)
@@ -174,11 +174,17 @@ namespace RoboSearchY.Stubs
             if (p[7] != "0")
             {
                 b.Append("<dl class=\"rv\"><dt>レビュー</dt><dd><span class=\"elStar" + p[8].Replace(".", "") + "\" title=\"" + p[8] + "点\"></span>");
-                b.Append("<a href=\"" + StoreHost + p[1] + "/" + p[0] + ".html#review\" class=\"exSNum\">" + int.Parse(p[7]).ToString("#,0") + "件</a></dd></dl>\n");
+                b.Append("<a href=\"" + ItemUrl(p) + "#review\" class=\"exSNum\">" + int.Parse(p[7]).ToString("#,0") + "件</a></dd></dl>\n");
             }
             b.Append("<p class=\"str\">ストア：<a href=\"" + StoreHost + p[1] + "/\">" + p[2] + "</a></p>\n");
             b.Append("<dl class=\"e\"><dt>カテゴリ：</dt><dd>\n<a href=\"" + SearchHost + "search?cid=" + p[3] + "\">" + p[4] + "</a>\n</dd></dl>\n");
             return b.Append("</div>\n</div>\n\n").ToString();
+        }
+
+        // A product's page on its store's address.
+        static string ItemUrl(string[] p)
+        {
+            return StoreHost + p[1] + "/" + p[0] + ".html";
         }
 
         static string ItemPage(string[] p)

@@ -1,4 +1,3 @@
-using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -6,11 +5,6 @@ namespace RoboSearchY.Tests
 {
     public class MainWindowTests
     {
-        static string[] Column(DataGridView grid, string name)
-        {
-            return grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[name].Value.ToString()).ToArray();
-        }
-
         [Fact]
         public void ListsSearchesNewestFirstAndTheSelectedOnesRowsByRank()
         {
@@ -27,10 +21,10 @@ namespace RoboSearchY.Tests
                 () =>
                 {
                     DataGridView time = UiScript.Get<DataGridView>(main, "dgvTime"), result = UiScript.Get<DataGridView>(main, "dgvResult");
-                    searches = Column(time, "キーワード");
-                    newestRows = Column(result, "商品名");
+                    searches = UiScript.Column(time, "キーワード");
+                    newestRows = UiScript.Column(result, "商品名");
                     time.CurrentCell = time.Rows[1].Cells[0];
-                    olderRows = Column(result, "商品名");
+                    olderRows = UiScript.Column(result, "商品名");
                     main.Close();
                     return true;
                 }))

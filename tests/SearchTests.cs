@@ -57,7 +57,7 @@ namespace RoboSearchY.Tests
                 () =>
                 {
                     if (UiScript.Find("F_search") != null) return false;
-                    listed = UiScript.Get<DataGridView>(main, "dgvTime").Rows.Cast<DataGridViewRow>().Select(r => r.Cells["検索カテゴリ"].Value.ToString()).ToArray();
+                    listed = UiScript.Column(UiScript.Get<DataGridView>(main, "dgvTime"), "検索カテゴリ");
                     main.Close();
                     return true;
                 }))

@@ -66,6 +66,12 @@ namespace RoboSearchY.Tests
             return (T)form.Controls.Find(name, true).Single();
         }
 
+        /// <summary>The text of one column of a grid, row by row.</summary>
+        public static string[] Column(DataGridView grid, string name)
+        {
+            return grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[name].Value.ToString()).ToArray();
+        }
+
         /// <summary>Clicks a button once its form is open, after the step returns, as a user would.</summary>
         public static bool Click(string form, string button)
         {
