@@ -55,16 +55,18 @@ namespace RoboSearchY
 				using(SQLiteConnection conn = new SQLiteConnection("Data Source=" + sqlcommon.db_path))
 				{
 					conn.Open();
+					using(SQLiteTransaction tr = conn.BeginTransaction())
 					using(SQLiteCommand cmd = new SQLiteCommand(conn))
 					{
-						// The version is written before the columns are added and with no
-						// transaction, so a failure partway still leaves the version at 2.
+						// The version and the columns commit together; a failure partway rolls all
+						// of them back, so the next start tries the upgrade again.
 						cmd.CommandText = "update s_system set ver = " + dbver.ToString();
 						cmd.ExecuteNonQuery();
 						cmd.CommandText = "alter table s_result add キャッチコピー TEXT";
 						cmd.ExecuteNonQuery();
 						cmd.CommandText = "alter table s_result add キーワード個数 INTEGER";
 						cmd.ExecuteNonQuery();
+						tr.Commit();
 					}
 				}
 				return true;

@@ -47,6 +47,23 @@ namespace RoboSearchY.Tests
             Assert.Contains("キャッチコピー", columns);
             Assert.Contains("キーワード個数", columns);
             Assert.Equal("旧データ", db.ExecuteDataTable("select 商品名 from s_result", null).Rows[0]["商品名"]);
+
+            // One addition fails (the column is there already): nothing of the upgrade stays, and
+            // version 1 makes the next start try again.
+            UiScript.FreshDatabase();
+            db = new SQLiteDBCommon();
+            Directory.CreateDirectory(Path.GetDirectoryName(db.db_path));
+            db.ExecuteNonQuery("create table s_result(ID integer primary key autoincrement, キーワード個数 integer)", null);
+            db.ExecuteNonQuery("create table s_system(ver integer)", null);
+            db.ExecuteNonQuery("insert into s_system values(1)", null);
+            UiScript ui = null;
+            using (ui = new UiScript(() => ui.TakeMessage()))
+            {
+                Assert.False(new C_dbcheck().DBVersionCheck());
+            }
+            Assert.Equal(new[] { "データファイル更新中にエラーが発生しました" }, ui.Messages);
+            Assert.Equal(1L, db.ExecuteDataTable("select ver from s_system", null).Rows[0]["ver"]);
+            Assert.DoesNotContain("キャッチコピー", Columns(db, "s_result"));
         }
 
         [Fact]
