@@ -90,10 +90,11 @@ namespace RoboSearchY
             }
             catch
             {
-                source = "";
+                // A failed search download saves nothing; the form stays open for another try.
+                MessageBox.Show("検索結果の取得中にエラーが発生しました", "", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                ButtonControl(true);
+                return;
             }
-            // A failed search download leaves the source empty. No blocks then match, and the
-            // worker goes straight to saving zero rows.
             GetSearchResult(source);
             // The worker only starts if it is idle, so a second click while it is running does not
             // restart it. The rows added by this call are still appended to the same table.
