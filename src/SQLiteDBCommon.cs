@@ -202,12 +202,14 @@ namespace RoboSearchY
 		/// <returns>Return the results of the SELECT statement.</returns>
 		public SQLiteDataReader ExecuteReader(string sql, List<SQLiteParameter> paramlist)
 		{
+			SQLiteConnection conn = null;
+			SQLiteCommand cmd = null;
 			try
 			{
 				// The connection is not in a using block, because it has to stay open while the
 				// caller reads.
-				SQLiteConnection conn = new SQLiteConnection(connectionstring);
-				SQLiteCommand cmd = new SQLiteCommand(sql, conn);
+				conn = new SQLiteConnection(connectionstring);
+				cmd = new SQLiteCommand(sql, conn);
 				if(paramlist != null)
 				{
 					foreach(SQLiteParameter param in paramlist)
@@ -222,6 +224,9 @@ namespace RoboSearchY
 			}
 			catch
 			{
+				// On error no reader owns the connection, so it is closed here.
+				if(cmd != null) cmd.Dispose();
+				if(conn != null) conn.Dispose();
 				return null;
 			}
 		}
