@@ -155,7 +155,7 @@ namespace RoboSearchY
                     kCount = emc.Count;
                     foreach (Match eM in emc)
                     {
-                        kLength += eM.Groups["em"].Value.ToString().Length;
+                        kLength += eM.Groups["em"].Value.Length;
                     }
                 }
                 // An empty name would make the division divide by zero, so the ratio is set to 0
